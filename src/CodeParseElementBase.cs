@@ -104,7 +104,7 @@ namespace BabeLua.LanguageService.CodeParse
                 // during that parse.
                 var tree = CodeParseFile.CodeParseFileParseHelper.Current.ParseTree;
 
-                int index = token.Index;
+                int index = tree.Tokens.IndexOf(token);
 
                 List<Token> comments = new List<Token>();
 

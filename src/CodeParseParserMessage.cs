@@ -7,7 +7,7 @@ namespace BabeLua.LanguageService.CodeParse
         /// <summary>
         /// Only a point is known, so the span starts and ends at the same line and column.
         /// </summary>
-        public CodeParseParserMessage(Irony.Parsing.ParserMessage message)
+        public CodeParseParserMessage(Irony.LogMessage message)
         {
             Message = message.Message;
             this.Context.iStartLine = message.Location.Line;

@@ -25,13 +25,11 @@ namespace BabeLua.LanguageService.CodeParse
             {
                 var t = tokens[i];
                 // Identifiers are kept only if made of letters, digits, underscore or comma, since
-                // the character class includes commas. Every token, kept or not, gets its list
-                // position as Index.
+                // the character class includes commas.
                 if (t.EditorInfo != null && t.EditorInfo.Type == TokenType.Identifier && Regex.IsMatch(t.Text, @"^[_,a-z,A-Z,0-9]*$"))
                 {
                     result.Add(t.Text);
                 }
-                t.Index = i;
             }
             // Duplicates are removed and the list sorted with the current culture's string
             // comparison.
@@ -80,7 +78,7 @@ namespace BabeLua.LanguageService.CodeParse
                 List<CodeParseParserMessage> list = new List<CodeParseParserMessage>();
                 foreach (var err in parseTree.ParserMessages)
                 {
-                    if (err.Level == ParserErrorLevel.Error)
+                    if (err.Level == Irony.ErrorLevel.Error)
                     {
                         list.Add(new CodeParseParserMessage(err));
                     }
