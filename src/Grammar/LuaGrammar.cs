@@ -14,7 +14,6 @@ namespace BabeLua.LanguageService.Grammar
     /// node's ChildNodes hold only names, literals and the nodes of its parts. Comments are
     /// non-grammar tokens.
     /// </summary>
-    [Language("Lua", "5.1", "Lua 5.1")]
     class LuaGrammar : Irony.Parsing.Grammar
     {
         public const string NamedField = "NamedField";
