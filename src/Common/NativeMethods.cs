@@ -25,7 +25,7 @@ namespace BabeLua.LanguageService.Common
 
         static Token LastToken(ParseTreeNode node)
         {
-            return node.Token ?? node.ChildNodes.Select(LastToken).LastOrDefault(t => t != null);
+            return node.Token ?? node.ChildNodes.AsEnumerable().Reverse().Select(LastToken).FirstOrDefault(t => t != null);
         }
 
         /// <summary>
