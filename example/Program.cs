@@ -135,6 +135,6 @@ static string Describe(CodeParseElementContainer c)
         return "(nothing)";
     }
     var kinds = string.Join("/", c.Select(e => e.Type));
-    var referred = c.OfType<CodeParseElementReference>().SelectMany(r => r.GetReference()).Where(r => r != null).Select(r => r.Name);
-    return (c.Name == "" ? "value" : c.Name) + $" [{kinds}]" + (c.Name == "" && referred.Any() ? " = " + string.Join("|", referred) : "");
+    var referred = c.OfType<CodeParseElementReference>().SelectMany(r => r.GetReference()).Where(r => r != null).Select(r => r.Name).ToList();
+    return (c.Name == "" ? "value" : c.Name) + $" [{kinds}]" + (c.Name == "" && referred.Count > 0 ? " = " + string.Join("|", referred) : "");
 }
