@@ -87,8 +87,9 @@ namespace BabeLua.LanguageService.CodeParse
                             {
                                 // The first branch takes the head name of an assignment target,
                                 // e.g. "a.b:c =" gives "a"; the second takes the name after
-                                // "local". Both branches capture into the same "value" group.
-                                var matchs = System.Text.RegularExpressions.Regex.Matches(txt, @"(\b(?<value>\w+)([\.|\:]\w+)*\s*\=)|(\blocal\s+(?<value>\w+)\b)");
+                                // "local" or "local function". Both branches capture into the same
+                                // "value" group.
+                                var matchs = System.Text.RegularExpressions.Regex.Matches(txt, @"(\b(?<value>\w+)([\.|\:]\w+)*\s*\=)|(\blocal\s+(function\s+)?(?<value>\w+)\b)");
 
                                 // A name found several times in the window is yielded only once,
                                 // at its first match.

@@ -28,24 +28,25 @@ namespace BabeLua.LanguageService.CodeParse
         {
             get
             {
-                // Not thread-safe: two threads reaching here together may each build a set, and
-                // the last assignment wins.
+                // Not locked: two threads reaching here together may each build a set, and the
+                // last assignment wins; a set is published only once it is filled.
                 if (_ClassKeyWords == null)
                 {
-                    _ClassKeyWords = new HashSet<string>();
+                    var keyWords = new HashSet<string>();
                     if (!string.IsNullOrEmpty(Babe.Lua.Package.Setting.Instance.ClassConstructor))
                     {
-                        _ClassKeyWords.Add(Babe.Lua.Package.Setting.Instance.ClassConstructor);
+                        keyWords.Add(Babe.Lua.Package.Setting.Instance.ClassConstructor);
                     }
                     if (!string.IsNullOrEmpty(Babe.Lua.Package.Setting.Instance.ClassDefinition))
                     {
                         // Guards against the constructor and definition settings naming the same
                         // keyword, which HashSet.Add would otherwise ignore anyway.
-                        if (!_ClassKeyWords.Contains(Babe.Lua.Package.Setting.Instance.ClassDefinition))
+                        if (!keyWords.Contains(Babe.Lua.Package.Setting.Instance.ClassDefinition))
                         {
-                            _ClassKeyWords.Add(Babe.Lua.Package.Setting.Instance.ClassDefinition);
+                            keyWords.Add(Babe.Lua.Package.Setting.Instance.ClassDefinition);
                         }
                     }
+                    _ClassKeyWords = keyWords;
                 }
                 return _ClassKeyWords;
             }
@@ -510,11 +511,11 @@ namespace BabeLua.LanguageService.CodeParse
             {
                 foreach (var toplevel in GetParseElement(names[0]))
                 {
-                    // A single name yields the top-level match and continues: for a name with no
-                    // table it may also yield that table's lookup of names[0].
+                    // A single name yields the top-level match alone.
                     if (names.Length == 1)
                     {
                         yield return toplevel;
+                        continue;
                     }
 
                     // Passing the parser only during parsing lets lookups create missing tables;

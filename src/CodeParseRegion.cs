@@ -25,12 +25,15 @@ namespace BabeLua.LanguageService.CodeParse
             }
             this.Context.iEndIndex += endToken.Length;
             // For one multi-line token the end moves to its last line: a three-line comment adds
-            // two lines and ends at that line's length.
+            // two lines and ends at that line's length. A one-line token keeps its own end.
             if (beginToken == endToken)
             {
                 var b = beginToken.Text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
                 this.Context.iEndLine += b.Length - 1;
-                this.Context.iEndIndex = b.Last().Length;
+                if (b.Length > 1)
+                {
+                    this.Context.iEndIndex = b.Last().Length;
+                }
             }
             if (!string.IsNullOrEmpty(banner))
             {

@@ -18,7 +18,7 @@ namespace LanguageService.Tests
         [Fact]
         public void CompletionListsKeywordsNamesNearTheCaretAndLuaSnippets()
         {
-            var text = "local far = 0" + new string('\n', 21) + "near = 1\nlocal close = near\nnear = 2\n";
+            var text = "local far = 0" + new string('\n', 21) + "near = 1\nlocal close = near\nlocal function shut() end\nnear = 2\n";
             var completion = LuaLanguageService.Instance.Engine.AttachDeclaretionManager;
 
             Assert.Equal(NativeFields.Keywords, completion.Select(k => k.Name));
@@ -27,7 +27,7 @@ namespace LanguageService.Tests
             LuaLanguageService.Instance.LastActiveTextView = null;
             Assert.Empty(completion.GetSpecialInfo());
             LuaLanguageService.Instance.LastActiveTextView = StandIn.TextView(text, 22);
-            Assert.Equal(new[] { "near", "close" }, completion.GetSpecialInfo().Select(n => n.Name));
+            Assert.Equal(new[] { "near", "close", "shut" }, completion.GetSpecialInfo().Select(n => n.Name));
 
             GlobalServices.TextManager = null;
             Assert.Empty(new CodeParseEngine().AttachDeclaretionManager.GetSnippets());
