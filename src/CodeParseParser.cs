@@ -434,7 +434,7 @@ namespace BabeLua.LanguageService.CodeParse
             string key)
         {
             var result = new List<CodeParseElementContainer>();
-            GetParserLocalELement(key, this.MemberScope, result);
+            GetParserLocalElement(key, this.MemberScope, result);
             return result;
         }
 
@@ -442,7 +442,7 @@ namespace BabeLua.LanguageService.CodeParse
         /// Unlike the lookup above, this collects matches from every level, nearest first, and
         /// reads scope.LocalMembers even at the root.
         /// </summary>
-        private void GetParserLocalELement(
+        private void GetParserLocalElement(
             string key,
             ICodeParseMemberScope memberScope, List<CodeParseElementContainer> result)
         {
@@ -452,7 +452,7 @@ namespace BabeLua.LanguageService.CodeParse
             }
             if (!memberScope.IsRoot)
             {
-                GetParserLocalELement(key, memberScope.Parent, result);
+                GetParserLocalElement(key, memberScope.Parent, result);
             }
         }
 

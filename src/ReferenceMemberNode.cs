@@ -15,10 +15,10 @@ namespace BabeLua.LanguageService.CodeParse
     {
         public ReferenceMemberDefinition(AstNode node)
         {
-            InitRefreenceNode(node);
+            InitReferenceNode(node);
         }
 
-        void InitRefreenceNode(AstNode node, EReferenceMemberNodeType? type = null)
+        void InitReferenceNode(AstNode node, EReferenceMemberNodeType? type = null)
         {
             if (node is LuaTableAccessNode)
             {
@@ -33,7 +33,7 @@ namespace BabeLua.LanguageService.CodeParse
                     Add(new ReferenceMemberNode(type.Value, n.Member.AsString));
                 }
 
-                InitRefreenceNode(n.Table);
+                InitReferenceNode(n.Table);
             }
             else if(node is LuaFunctionCallNode)
             {
@@ -41,11 +41,11 @@ namespace BabeLua.LanguageService.CodeParse
 
                 // The call target is tagged as a Function so that resolving it yields its return
                 // values rather than the function itself.
-                InitRefreenceNode(n.TargetRef, EReferenceMemberNodeType.Function);
+                InitReferenceNode(n.TargetRef, EReferenceMemberNodeType.Function);
 
-                if(n.RefrerenceElement != null)
+                if(n.ReferenceElement != null)
                 {
-                    InitRefreenceNode(n.RefrerenceElement);
+                    InitReferenceNode(n.ReferenceElement);
                 }
             }
             else if (node is IdentifierNode)
@@ -65,7 +65,7 @@ namespace BabeLua.LanguageService.CodeParse
         /// Resolves the chain from its root, the last entry, back toward index 0, and yields every
         /// container the chain may denote. An empty chain yields nothing.
         /// </summary>
-        public IEnumerable<CodeParseElementContainer> GetRefreenceContainer(CodeParseParser parser, int level = 0)
+        public IEnumerable<CodeParseElementContainer> GetReferenceContainer(CodeParseParser parser, int level = 0)
         {
             if (Count == 0)
             {
@@ -118,7 +118,7 @@ namespace BabeLua.LanguageService.CodeParse
  
                 // Only tables reached through the previous step are searched for this member.
                 // Results that are not tables are dropped.
-                foreach (var ele in GetRefreenceContainer(parser, level + 1))
+                foreach (var ele in GetReferenceContainer(parser, level + 1))
                 {
                     if (ele != null)
                     {

@@ -36,7 +36,7 @@ namespace BabeLua.LanguageService.CodeParse
                 {
                     yield break;
                 }
-                foreach (var container in Definition.GetRefreenceContainer(Owner))
+                foreach (var container in Definition.GetReferenceContainer(Owner))
                 {
                     yield return container;
                 }

@@ -148,7 +148,7 @@ namespace BabeLua.LanguageService.Grammar.Ast
 
     /// <summary>
     /// "f(x)", "a.b(x)" and "obj:m(x)": TargetRef is the function called, m for "obj:m", and
-    /// RefrerenceElement is obj there and null for the other calls.
+    /// ReferenceElement is obj there and null for the other calls.
     /// </summary>
     class LuaFunctionCallNode : LuaNode
     {
@@ -156,7 +156,7 @@ namespace BabeLua.LanguageService.Grammar.Ast
 
         public AstNode TargetRef { get { return ChildNodes.Count > 2 ? ChildNodes[1] : ChildNodes[0]; } }
 
-        public AstNode RefrerenceElement { get { return ChildNodes.Count > 2 ? ChildNodes[0] : null; } }
+        public AstNode ReferenceElement { get { return ChildNodes.Count > 2 ? ChildNodes[0] : null; } }
     }
 
     /// <summary>
