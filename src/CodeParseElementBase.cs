@@ -289,9 +289,9 @@ namespace BabeLua.LanguageService.CodeParse
                         break;
                     case Grammar.Ast.ENodeType.LuaFunctionCall:
 
-                        var luNode2 = node as Grammar.Ast.LuaFunctionCallNode;
+                        var callNode = node as Grammar.Ast.LuaFunctionCallNode;
 
-                        if(luNode2 != null && CodeParseParser.ClassKeyWords.Contains(luNode2.TargetRef.AsString))
+                        if(callNode != null && CodeParseParser.ClassKeyWords.Contains(callNode.TargetRef.AsString))
                         {
                             ret = new CodeParseElementTable(parser, this);
                         }

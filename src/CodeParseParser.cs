@@ -282,27 +282,27 @@ namespace BabeLua.LanguageService.CodeParse
                 }
             }
 
-            IDictionary<string, CodeParseElementContainer> LocalMemebers = null;
+            IDictionary<string, CodeParseElementContainer> members = null;
             if (islocal.HasValue)
             {
-                LocalMemebers = (bool)islocal ? GetParseingLocalMembers() : CodeParseFile.CodeParseFileParseHelper.Current.GlobalMembers;
+                members = (bool)islocal ? GetParseingLocalMembers() : CodeParseFile.CodeParseFileParseHelper.Current.GlobalMembers;
             }
             else
             {
                 if (GetParseingLocalMembers().ContainsKey(name))
                 {
-                    LocalMemebers = GetParseingLocalMembers();
+                    members = GetParseingLocalMembers();
                 }
                 else
                 {
-                    LocalMemebers = CodeParseFile.CodeParseFileParseHelper.Current.GlobalMembers;
+                    members = CodeParseFile.CodeParseFileParseHelper.Current.GlobalMembers;
                 }
             }
-            if (!LocalMemebers.ContainsKey(name))
+            if (!members.ContainsKey(name))
             {
-                LocalMemebers.Add(name, new CodeParseElementContainer(name, this.MemberScope.File));
+                members.Add(name, new CodeParseElementContainer(name, this.MemberScope.File));
             }
-            return LocalMemebers[name];
+            return members[name];
         }
 
         /// <summary>
@@ -520,20 +520,20 @@ namespace BabeLua.LanguageService.CodeParse
 
                     // Passing the parser only during parsing lets lookups create missing tables;
                     // outside parsing null is passed.
-                    var feild = toplevel.GetCodeParseElement<CodeParseElementTable>(EParseElementType.Table, this.Parsing ? this : null);
+                    var table = toplevel.GetCodeParseElement<CodeParseElementTable>(EParseElementType.Table, this.Parsing ? this : null);
 
-                    if (feild != null)
+                    if (table != null)
                     {
                         for (int i = 1; i < names.Length - 1; i++)
                         {
-                            var temp = feild[names[i]];
+                            var temp = table[names[i]];
 
                             if (temp != null)
                             {
-                                feild = temp.GetCodeParseElement<CodeParseElementTable>(EParseElementType.Table, this.Parsing ? this : null);
+                                table = temp.GetCodeParseElement<CodeParseElementTable>(EParseElementType.Table, this.Parsing ? this : null);
                             }
                         }
-                        yield return feild[names[names.Length - 1]];
+                        yield return table[names[names.Length - 1]];
                     }
                 }
             }
@@ -544,11 +544,11 @@ namespace BabeLua.LanguageService.CodeParse
             if (node is LuaTableAccessNode)
             {
                 var tableAccess = node as LuaTableAccessNode;
-                foreach (var feild in GetParseElement(tableAccess.Table))
+                foreach (var container in GetParseElement(tableAccess.Table))
                 {
-                    if (feild != null)
+                    if (container != null)
                     {
-                        var t = feild.GetCodeParseElement<CodeParseElementTable>(EParseElementType.Table, null);
+                        var t = container.GetCodeParseElement<CodeParseElementTable>(EParseElementType.Table, null);
                         if (t != null)
                         {
                             yield return t[tableAccess.Member.AsString];
@@ -559,11 +559,11 @@ namespace BabeLua.LanguageService.CodeParse
             else if (node is LuaFunctionCallNode)
             {
                 var funcCall = node as LuaFunctionCallNode;
-                foreach (var feild in GetParseElement(funcCall.TargetRef))
+                foreach (var container in GetParseElement(funcCall.TargetRef))
                 {
-                    if (feild != null)
+                    if (container != null)
                     {
-                        var func = feild.GetCodeParseElement<CodeParseElementFunction>(EParseElementType.Function, null);
+                        var func = container.GetCodeParseElement<CodeParseElementFunction>(EParseElementType.Function, null);
 
                         if (func != null)
                         {
