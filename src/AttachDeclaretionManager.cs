@@ -129,8 +129,6 @@ namespace BabeLua.LanguageService.CodeParse
         {
             if(snippets == null)
             {
-                var expansions = new List<VsExpansion>();
-
                 snippets = new List<ICodeParseCompletion>();
 
                 if (Common.GlobalServices.TextManager != null)
@@ -149,7 +147,7 @@ namespace BabeLua.LanguageService.CodeParse
                             // Get the expansion enumerator that we're interested in.
                             Guid languageGuid = new Guid("B0E6D3BF-2F8E-4DD6-B2BA-B3C58497E3AD");
                             IVsExpansionEnumeration enumerator = null;
-                            var hr = expansionManager.EnumerateExpansions(languageGuid, 0,
+                            expansionManager.EnumerateExpansions(languageGuid, 0,
                               null,
                               0, 1, 0,
                               out enumerator);
@@ -180,7 +178,6 @@ namespace BabeLua.LanguageService.CodeParse
 
                                         if (!string.IsNullOrEmpty(expansion.shortcut))
                                         {
-                                            expansions.Add(expansion);
                                             snippets.Add(new AttachDeclaretionSnippet(this, expansion.shortcut, expansion.description));
                                         }
                                     }
