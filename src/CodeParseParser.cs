@@ -60,7 +60,7 @@ namespace BabeLua.LanguageService.CodeParse
         private Dictionary<int, HashSet<int>> ThreadElementReference = new Dictionary<int, HashSet<int>>();
 
         /// <summary>
-        /// 是否正在解析中
+        /// Whether a parse is in progress.
         /// </summary>
         public bool Parsing { get; private set; }
 
