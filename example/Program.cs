@@ -1,5 +1,5 @@
 // Plays the host's part: has the language service's engine parse the Lua files given and prints
-// what each job of the code-parse part gives back.
+// what the code-parse part gives back for each of them.
 // dotnet run --project example -- FILE.lua [FILE.lua ...] [--resolve a.b.c] [--caret LINE] [--snippet SHORTCUT=DESCRIPTION ...]
 using System;
 using System.Collections.Generic;
